@@ -1,5 +1,4 @@
 using Dornebex.Noah.Desktop;
-using Dornebex.Noah.Desktop.Cryptography;
 using Dornebex.Noah.Desktop.SectionListCommandsStatusBar;
 using Dornebex.Noah.Desktop.Tools;
 
