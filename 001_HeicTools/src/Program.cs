@@ -126,7 +126,7 @@ namespace HeicTools
                 }
 
 
-                using (FileStream fs = new FileStream(inputFilename, FileMode.Open))
+                using (FileStream fs = new FileStream(inputFilename, FileMode.Open, FileAccess.Read))
                 {
                     var heicImage = HeicImage.Load(fs);
                     // The pixel format requested here must match the Bgra32 format of the bitmap

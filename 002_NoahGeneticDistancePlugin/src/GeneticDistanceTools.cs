@@ -46,7 +46,7 @@ namespace NoahGeneticDistancePlugin
         /// </summary>
         public void Install()
         {
-            Button btnPluginGeneticDistance = Section.ctrList.topButtons.FindName("btnPluginGeneticDistance") as Button;
+            Button btnPluginGeneticDistance = Section.ctrList.topButtons.Children.OfType<Button>().FirstOrDefault(x => x.Name == "btnPluginGeneticDistance");
 
             if (btnPluginGeneticDistance == null)
             {
