@@ -248,40 +248,40 @@ namespace NoahGeneticDistancePlugin
                         column++;
                     }
 
-                    int row2 = rowSampleName + 1;
+                    int rowSample = rowSampleName + 1;
                     // Samples are read downward until the first empty Sample_ID cell, so a blank
                     // row cuts off everything below it.
                     while (true)
                     {
-                        var samplename = sourceWorksheet1.Cells[row2, columnSampleName].Value?.ToString();
+                        var samplename = sourceWorksheet1.Cells[rowSample, columnSampleName].Value?.ToString();
                         if (string.IsNullOrEmpty(samplename))
                             break;
 
-                        SampleRow row = new SampleRow()
+                        SampleRow sample = new SampleRow()
                         {
                             Name = samplename,
-                            Row = row2,
+                            Row = rowSample,
                         };
-                        foreach (var col in columns)
+                        foreach (var marker in columns)
                         {
-                            string value = (sourceWorksheet1.Cells[row2, col.Column].Value?.ToString() ?? string.Empty).Trim();
-                            row.Values.Add(col.Name, value);
+                            string value = (sourceWorksheet1.Cells[rowSample, marker.Column].Value?.ToString() ?? string.Empty).Trim();
+                            sample.Values.Add(marker.Name, value);
 
                             // A single FAIL in any sample marks the marker as failing, and it is
                             // then left out of the genetic distance sheet.
-                            if (col.HasFails == false && SampleRow.IsFail(value))
+                            if (marker.HasFails == false && SampleRow.IsFail(value))
                             {
-                                col.HasFails = true;
+                                marker.HasFails = true;
                             }
                         }
-                        row.CalculatePercentFail();
+                        sample.CalculatePercentFail();
                         // Samples with 20% or more FAIL values are dropped from every output
                         // sheet; for example 2 FAILs in 10 markers gives 0.2 and is excluded.
-                        if (row.PercentFail < 0.2)
+                        if (sample.PercentFail < 0.2)
                         {
-                            samples.Add(row);
+                            samples.Add(sample);
                         }
-                        row2++;
+                        rowSample++;
                     }
 
                     if (genetic_distance)
@@ -289,7 +289,7 @@ namespace NoahGeneticDistancePlugin
                         // This repeats the 0.2 filter already applied when building samples, so
                         // rows equals samples.
                         var rows = samples.Where(x => x.PercentFail < 0.2);
-                        var columnsF = columns.Where(x => x.HasFails == false);
+                        var columnsWithoutFails = columns.Where(x => x.HasFails == false);
 
                         ExcelWorksheet destinationWorksheet1 = excelDestinationPackage.Workbook.Worksheets.Add("GeneticDistance");
 
@@ -297,33 +297,33 @@ namespace NoahGeneticDistancePlugin
 
                         // Header row: marker count, sample count and 1, which shape the matrix
                         // written below.
-                        destinationWorksheet1.Cells[1, 1].Value = columnsF.Count();
+                        destinationWorksheet1.Cells[1, 1].Value = columnsWithoutFails.Count();
                         destinationWorksheet1.Cells[1, 2].Value = samples.Count;
                         destinationWorksheet1.Cells[1, 3].Value = 1;
 
-                        int row1 = 3;
-                        int col = 3;
+                        int rowHeader = 3;
+                        int columnFirstMarker = 3;
 
-                        destinationWorksheet1.Cells[row1, 1].Value = "Ind";
-                        destinationWorksheet1.Cells[row1, 2].Value = "Pop";
-                        int initColn = col;
-                        foreach (var col1 in columnsF)
+                        destinationWorksheet1.Cells[rowHeader, 1].Value = "Ind";
+                        destinationWorksheet1.Cells[rowHeader, 2].Value = "Pop";
+                        int columnMarker = columnFirstMarker;
+                        foreach (var marker in columnsWithoutFails)
                         {
-                            destinationWorksheet1.Cells[row1, initColn].Value = col1.Name;
-                            initColn += incrementColumn;
+                            destinationWorksheet1.Cells[rowHeader, columnMarker].Value = marker.Name;
+                            columnMarker += incrementColumn;
                         }
 
-                        int row3 = row1 + 1;
-                        foreach (var row in rows)
+                        int rowOutput = rowHeader + 1;
+                        foreach (var sample in rows)
                         {
-                            destinationWorksheet1.Cells[row3, 1].Value = row.Name;
+                            destinationWorksheet1.Cells[rowOutput, 1].Value = sample.Name;
                             // Every sample is put in one population labelled "a".
-                            destinationWorksheet1.Cells[row3, 2].Value = "a";
+                            destinationWorksheet1.Cells[rowOutput, 2].Value = "a";
 
-                            initColn = col;
-                            foreach (var col1 in columnsF)
+                            columnMarker = columnFirstMarker;
+                            foreach (var marker in columnsWithoutFails)
                             {
-                                string value = row.Values[col1.Name].ToUpper().Replace(" ", "");
+                                string value = sample.Values[marker.Name].ToUpper().Replace(" ", "");
                                 string value2 = value;
                                 // "A/G" splits into two alleles; a single letter fills both allele
                                 // columns; any other form becomes "?" and so writes 0.
@@ -340,24 +340,24 @@ namespace NoahGeneticDistancePlugin
 
                                 // Each marker takes incrementColumn (2) adjacent columns, one per
                                 // allele.
-                                for (int col2 = 0; col2 < incrementColumn; col2++)
+                                for (int allele = 0; allele < incrementColumn; allele++)
                                 {
-                                    int wVal = 0;
-                                    switch (col2)
+                                    int characterValue = 0;
+                                    switch (allele)
                                     {
                                         default:
                                             // Case 0 falls to default and uses the first allele;
                                             // case 1 uses the second.
-                                            wVal = GetCharacterValue(value); break;
+                                            characterValue = GetCharacterValue(value); break;
                                         case 1:
-                                            wVal = GetCharacterValue(value2); break;
+                                            characterValue = GetCharacterValue(value2); break;
                                     }
-                                    destinationWorksheet1.Cells[row3, initColn + col2].Value = wVal;
+                                    destinationWorksheet1.Cells[rowOutput, columnMarker + allele].Value = characterValue;
                                 }
 
-                                initColn += incrementColumn;
+                                columnMarker += incrementColumn;
                             }
-                            row3++;
+                            rowOutput++;
                         }
                     }
 
@@ -369,23 +369,23 @@ namespace NoahGeneticDistancePlugin
                         destinationWorksheet2.Cells[1, 2].Value = "%";
 
                         int col = 3;
-                        foreach (var col1 in columns)
+                        foreach (var marker in columns)
                         {
-                            destinationWorksheet2.Cells[1, col].Value = col1.Name;
+                            destinationWorksheet2.Cells[1, col].Value = marker.Name;
                             col++;
                         }
 
                         int row = 2;
-                        foreach (var row1 in samples)
+                        foreach (var sample in samples)
                         {
-                            destinationWorksheet2.Cells[row, 1].Value = row1.Name;
+                            destinationWorksheet2.Cells[row, 1].Value = sample.Name;
 
                             col = 3;
-                            foreach (var col1 in columns)
+                            foreach (var marker in columns)
                             {
                                 // Y means the value holds a '/', X means a single character, and
                                 // "-" covers empty or other values such as FAIL.
-                                string value = row1.Values[col1.Name]?.ToUpper()?.Replace(" ", "") ?? string.Empty;
+                                string value = sample.Values[marker.Name]?.ToUpper()?.Replace(" ", "") ?? string.Empty;
                                 string res = "-";
                                 if (value.IndexOf('/') != -1)
                                 {
@@ -419,7 +419,7 @@ namespace NoahGeneticDistancePlugin
                         {
                             // Columns 2-4 hold genotype values and columns 5-7 hold the matching
                             // phenotypes, paired by offset c.
-                            int column0 = 1, column1 = 2, column2 = 4, column3 = 5;
+                            int columnMarkerName = 1, columnFirstGenotype = 2, columnLastGenotype = 4, columnFirstPhenotype = 5;
 
                             ExcelWorksheet sourceWorksheet2 = sourceWorkbook.Worksheets[2];
                             Dictionary<string, GeneTraductor> dictionary = new Dictionary<string, GeneTraductor>();
@@ -428,7 +428,7 @@ namespace NoahGeneticDistancePlugin
                             while (true)
                             {
                                 // Markers are read from row 2 until the first empty name.
-                                var markerName = sourceWorksheet2.Cells[row, column0].Value?.ToString().Trim();
+                                var markerName = sourceWorksheet2.Cells[row, columnMarkerName].Value?.ToString().Trim();
                                 if (string.IsNullOrEmpty(markerName))
                                     break;
 
@@ -440,10 +440,10 @@ namespace NoahGeneticDistancePlugin
                                 // which the outer catch shows as an error.
                                 dictionary.Add(markerName, traductor);
 
-                                for (int c = 0; c <= column2 - column1; c++)
+                                for (int c = 0; c <= columnLastGenotype - columnFirstGenotype; c++)
                                 {
-                                    var value = sourceWorksheet2.Cells[row, column1 + c].Value?.ToString().Trim().Replace(" ", "");
-                                    var traduction = sourceWorksheet2.Cells[row, column3 + c].Value?.ToString().Trim();
+                                    var value = sourceWorksheet2.Cells[row, columnFirstGenotype + c].Value?.ToString().Trim().Replace(" ", "");
+                                    var traduction = sourceWorksheet2.Cells[row, columnFirstPhenotype + c].Value?.ToString().Trim();
                                     // Only the first phenotype for a repeated genotype is kept,
                                     // and empty genotype cells are skipped.
                                     if (value != null && traductor.Value.ContainsKey(value) == false)
@@ -457,33 +457,33 @@ namespace NoahGeneticDistancePlugin
 
                             destinationWorksheet3.Cells[1, 1].Value = "Ind";
                             var col = 2;
-                            foreach (var col1 in columns)
+                            foreach (var marker in columns)
                             {
-                                destinationWorksheet3.Cells[1, col].Value = col1.Name;
+                                destinationWorksheet3.Cells[1, col].Value = marker.Name;
                                 col++;
                             }
 
-                            int row1 = 2;
-                            foreach (var row1_ in samples)
+                            int rowOutput = 2;
+                            foreach (var sample in samples)
                             {
-                                destinationWorksheet3.Cells[row1, 1].Value = row1_.Name;
+                                destinationWorksheet3.Cells[rowOutput, 1].Value = sample.Name;
 
                                 col = 2;
-                                foreach (var col1 in columns)
+                                foreach (var marker in columns)
                                 {
                                     string value = "";
-                                    string genotype = row1_.Values[col1.Name]?.ToUpper()?.Replace(" ", "") ?? string.Empty;
+                                    string genotype = sample.Values[marker.Name]?.ToUpper()?.Replace(" ", "") ?? string.Empty;
                                     if (string.IsNullOrEmpty(genotype) == false)
                                     {
-                                        if (dictionary.ContainsKey(col1.Name))
+                                        if (dictionary.ContainsKey(marker.Name))
                                         {
-                                            var dictionary_col = dictionary[col1.Name];
+                                            var markerTraductor = dictionary[marker.Name];
                                             // Lookup uses the upper-cased, space-stripped
                                             // genotype, so dictionary keys only match when written
                                             // in the same form.
-                                            if (dictionary_col.Value.ContainsKey(genotype))
+                                            if (markerTraductor.Value.ContainsKey(genotype))
                                             {
-                                                value = dictionary_col.Value[genotype];
+                                                value = markerTraductor.Value[genotype];
                                             }
                                             else
                                             {
@@ -504,11 +504,11 @@ namespace NoahGeneticDistancePlugin
                                             value = "Column not found";
                                         }
                                     }
-                                    destinationWorksheet3.Cells[row1, col].Value = value;
+                                    destinationWorksheet3.Cells[rowOutput, col].Value = value;
                                     col++;
                                 }
 
-                                row1++;
+                                rowOutput++;
                             }
                         }
                         else

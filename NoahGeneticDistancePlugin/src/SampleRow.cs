@@ -15,9 +15,9 @@ namespace NoahGeneticDistancePlugin
         {
             // PercentFail is the fraction, from 0 to 1, of this sample's marker values equal to
             // FAIL in any case.
-            int total = this.Values.Values.Where(x => IsFail(x)).Count();
+            int failCount = this.Values.Values.Where(x => IsFail(x)).Count();
             // A sample with no markers gets 0 and so always passes the 0.2 filter.
-            this.PercentFail = this.Values.Count > 0 ? (double)total / this.Values.Count : 0;
+            this.PercentFail = this.Values.Count > 0 ? (double)failCount / this.Values.Count : 0;
         }
 
         public static bool IsFail(string value)
