@@ -170,9 +170,8 @@ namespace NoahGeneticDistancePlugin
             };
 
             bool? result = openFileDialog.ShowDialog();
-            // A null result (no choice) counts as cancel as well as false, because null == false
-            // is false here.
-            if (result == !true)
+            // A null result (no choice) counts as cancel as well as false.
+            if (result != true)
                 return;
 
             FileInfo sourceFileName = new FileInfo(openFileDialog.FileName);
@@ -187,7 +186,7 @@ namespace NoahGeneticDistancePlugin
                 FileName = Path.GetFileNameWithoutExtension(sourceFileName.Name) + "_Result" + sourceFileName.Extension
             };
             result = saveFileDialog.ShowDialog();
-            if (result == !true)
+            if (result != true)
                 return;
 
             try
@@ -525,7 +524,7 @@ namespace NoahGeneticDistancePlugin
             catch (Exception ex)
             {
                 // Any read, write or dictionary error is shown as a message and no file is opened.
-                NoahMessageBox.Show(ex.Message.ToString(), "Error");
+                NoahMessageBox.Show(ex.Message, "Error");
             }
         }
 
